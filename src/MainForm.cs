@@ -92,7 +92,7 @@ public sealed class MainForm : Form {
         timer.Tick += delegate { OnTick(); };
         timer.Start();
         // SystemEvents is static and keeps this form referenced until Dispose unsubscribes.
-        Microsoft.Win32.SystemEvents.PowerModeChanged += OnPowerModeChanged;
+        SystemEvents.PowerModeChanged += OnPowerModeChanged;
 
         // 처음에는 '1시간'을 골라 둔다.
         SetQuick(1);
@@ -388,7 +388,7 @@ public sealed class MainForm : Form {
     protected override void Dispose(bool disposing) {
         if (disposing) {
             // Unhooked first so the static event no longer references the disposed form.
-            Microsoft.Win32.SystemEvents.PowerModeChanged -= OnPowerModeChanged;
+            SystemEvents.PowerModeChanged -= OnPowerModeChanged;
             timer.Dispose();
             CloseAlert();
             // Hidden before Dispose so the icon leaves the notification area at once.
