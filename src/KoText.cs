@@ -1,7 +1,7 @@
 /*
  * Formats times and durations into Korean display text and parses the typed duration. Clock,
- * Countdown, RemainingShort and Duration feed the labels, the tray tooltip and the dialogs. They
- * share HourMin for the hour and minute wording.
+ * Countdown, RemainingShort and Duration feed the labels, the tray tooltip and the dialogs.
+ * RemainingShort and Duration share HourMin for the hour and minute wording.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;
