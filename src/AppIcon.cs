@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 /// <summary>앱 아이콘은 프로그램이 그린다 — 별도 파일을 싣지 않는다.
 /// 모양: 파란 원 바탕에 흰 전원 표시.</summary>
 public static class AppIcon {
-    private static readonly Color Blue = Color.FromArgb(49, 130, 246);
+    private static readonly Color Blue = Ui.Accent;
 
     [DllImport("user32.dll")] private static extern bool DestroyIcon(IntPtr handle);
 
